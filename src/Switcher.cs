@@ -54,7 +54,7 @@ public class Switcher : NetworkBehaviour {
                 }
                 // The spawned bomb is found by the name Unity gives an instance of a prefab named
                 // "Bombe".
-                GameObject.Find("Bombe(Clone)").GetComponent<AudioController>().PlayBombAudio();
+                GameObject.Find("Bombe(Clone)").GetComponent<AudioController>().PlayBombAudio(0);
                 running = false;
             }
         }
