@@ -309,15 +309,18 @@ namespace UnityEngine
         {
             deltaTime = length;
             var all = Object.FindObjectsOfType<Component>().Where(c => !(c is Behaviour b) || b.enabled).ToArray();
-            foreach (var c in all.Where(c => !c.started))
+            foreach (var c in all.Where(c => !c.started && Live(c)))
             {
                 c.started = true;
                 GameObject.Send(c, "Start");
             }
             foreach (var method in new[] { "FixedUpdate", "Update" })
-                foreach (var c in all.Where(c => c.gameObject.active && !c.gameObject.destroyed))
+                foreach (var c in all.Where(Live))
                     GameObject.Send(c, method);
         }
+
+        /** Still in the scene and active: a script earlier in the frame may have destroyed or hidden it. */
+        static bool Live(Component c) => !c.Gone && c.gameObject.active;
     }
 
     public static class Random
