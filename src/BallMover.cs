@@ -122,9 +122,11 @@ public class BallMover : NetworkBehaviour
                 else
                 {
                     control.PlayAudio(3);
-                    // Stopping also leaves run mode, so the next OnRun toggle starts running
-                    // again.
+                    // Stopping also leaves run mode, walk speed and pitch, so the next OnRun
+                    // toggle starts running again.
                     isRunning = false;// stopped
+                    speed = 5;
+                    control.sourceSteps.pitch = 1f;
                 }
             }
             else

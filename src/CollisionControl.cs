@@ -204,7 +204,7 @@ public class CollisionControl : NetworkBehaviour
                     steps.pitch = 1;
                 }
             }
-            else
+            else if (!gameObject.GetComponent<BallMover>().onSand)// sand is left in OnTriggerExit
             {
                 gameObject.GetComponent<BallMover>().onSand = false;
                 steps.outputAudioMixerGroup = null;

@@ -38,6 +38,7 @@ public class GameManagerScript : NetworkBehaviour
             if(name == playerID)
             {
                 players.Remove(name);
+                break;
             }
         }
     }

@@ -3,7 +3,6 @@
 // plus the host side's start, connect and disconnect.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 namespace Mirror
@@ -24,10 +23,9 @@ namespace Mirror
         public bool isClientOnly => isLocalPlayer && !isServer;
     }
 
-    /** Enumerates a copy, so the loop body may remove items. */
+    /** The list of ids, synced by being shared in one process. */
     public class SyncListInt : List<int>
     {
-        public new IEnumerator<int> GetEnumerator() => this.ToList().GetEnumerator();
     }
 
     public static class NetworkServer

@@ -117,7 +117,9 @@ public class JobTests
         Assert.Equal((9, 1.2f), (mover.speed, steps.pitch));
         Do("run 1");
         Assert.Equal((5, 1f), (mover.speed, steps.pitch));
-        Do("run 1", "move 1 0 0.1", "run 1");
+        Do("run 1", "move 1 0 0.1");
+        Assert.Equal((5, 1f), (mover.speed, steps.pitch));
+        Do("run 1");
         Assert.True(mover.isRunning);
     }
 
