@@ -39,15 +39,14 @@ public class AudioController : NetworkBehaviour
         // volume of the other player's steps, never its own.
         if (isLocalPlayer)
         {
-            var Find = GameObject.FindGameObjectsWithTag("Player");
-            foreach (var players in Find)
+            foreach (var player in GameObject.FindGameObjectsWithTag("Player"))
             {
-                if (players != this.gameObject)
+                if (player != this.gameObject)
                 {
                     // Unity priority runs 0 (highest) to 256 (lowest); 230 keeps the steps low
                     // priority but above the 256 ceiling.
-                    players.GetComponent<AudioController>().sourceSteps.priority = 230;
-                    players.GetComponent<AudioController>().sourceSteps.volume = 0.72f;
+                    player.GetComponent<AudioController>().sourceSteps.priority = 230;
+                    player.GetComponent<AudioController>().sourceSteps.volume = 0.72f;
                 }
             }
         }

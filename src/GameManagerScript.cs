@@ -33,11 +33,11 @@ public class GameManagerScript : NetworkBehaviour
     public void RemovePlayer(int playerID)
     {
         // Removes only the first match of an id; ids are assigned uniquely, one per player.
-        foreach(var name in players)
+        foreach(var id in players)
         {
-            if(name == playerID)
+            if(id == playerID)
             {
-                players.Remove(name);
+                players.Remove(id);
                 break;
             }
         }

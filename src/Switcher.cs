@@ -112,23 +112,23 @@ public class Switcher : NetworkBehaviour {
 
     public void OnSwitch() {
         if (isLocalPlayer && gameObject.GetComponent<BallMover>().hasBomb) {
-            GameObject x = null, y = null;
-            // With two players, x ends as the holder and y as the other. With more players, the
+            GameObject holder = null, other = null;
+            // holder ends as the player with the bomb, other as one without. With more players, the
             // last match wins.
             foreach(GameObject player in GameObject.FindGameObjectsWithTag("Player")) {
                 if(player.gameObject.GetComponent<BallMover>().hasBomb) {
-                    x = player;
+                    holder = player;
                 }
                 else if(!player.gameObject.GetComponent<BallMover>().hasBomb) {
-                    y = player;
+                    other = player;
                 }
             }
-            if(x != null && y != null) {
-                float distanceBetweenBalls = Vector3.Distance(x.transform.position, y.transform.position);
+            if(holder != null && other != null) {
+                float distanceBetweenBalls = Vector3.Distance(holder.transform.position, other.transform.position);
                 Debug.Log(distanceBetweenBalls);
                 if(distanceBetweenBalls <= 5) {
                     Debug.Log("Handing over the bomb.");
-                    SwitchOwner(x, y);
+                    SwitchOwner(holder, other);
                     if(isLocalPlayer)
                         switchesCount += 1;
                 }
