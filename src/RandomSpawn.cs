@@ -1,6 +1,5 @@
 using UnityEngine;
 using Mirror;
-using quaternion = UnityEngine.Quaternion;
 
 /**
  * This class spawns the characters in different spots.
