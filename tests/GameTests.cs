@@ -10,14 +10,14 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /**
- * One short test a job of shared/jobs.md, then the rules they rest on, each driven through the
- * example's own start and commands from a fresh start.
+ * One short test for each thing the game does, then the rules they rest on, each driven through
+ * the example's own start and commands from a fresh start.
  */
-public class JobTests
+public class GameTests
 {
     readonly StringWriter output = new StringWriter();
 
-    public JobTests()
+    public GameTests()
     {
         Console.SetOut(output);
         Program.Start();
@@ -49,14 +49,14 @@ public class JobTests
         Assert.Equal(0, Vector3.Distance(P(id).transform.position + new Vector3(0, 2, 0), GameObject.FindGameObjectWithTag("Bombe").transform.position), 3);
 
     [Fact]
-    public void J1StartPlaysClickAndLoadsMap()
+    public void StartPlaysClickAndLoadsMap()
     {
         Assert.Contains("Start: play click", Do("click Start"));
         Assert.Equal("AudioOnlyMap", SceneManager.active);
     }
 
     [Fact]
-    public void J2QuitButtonAndExitGameActionQuit()
+    public void QuitButtonAndExitGameActionQuit()
     {
         Assert.Contains("Quit: play click", Do("click Quit"));
         Assert.True(Application.quit);
@@ -66,7 +66,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J3JoinGivesIdsInOrderAndKeepsOwnListeners()
+    public void JoinGivesIdsInOrderAndKeepsOwnListeners()
     {
         Round();
         Assert.Equal(new[] { 1, 2 }, Manager.players);
@@ -82,7 +82,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J4LeaveDropsIdAndLabelAndBringsBackSceneListener()
+    public void LeaveDropsIdAndLabelAndBringsBackSceneListener()
     {
         Round();
         var own = P(1).GetComponentInChildren<AudioListener>();
@@ -94,7 +94,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J5WalksAlongFacingAndTurns()
+    public void WalksAlongFacingAndTurns()
     {
         Round();
         var from = P(1).transform.position;
@@ -108,7 +108,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J6RunTogglesSpeedAndPitchAndStoppingEndsIt()
+    public void RunTogglesSpeedAndPitchAndStoppingEndsIt()
     {
         Round();
         var mover = Of<BallMover>(1);
@@ -124,7 +124,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J7SoundsPlayOnTheirOwnPlayerAndOthersStepsAreRaised()
+    public void SoundsPlayOnTheirOwnPlayerAndOthersStepsAreRaised()
     {
         Round();
         Assert.Contains("Player 2: play steps", Do("move 2 1 0"));
@@ -133,7 +133,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J8BumpsCountAndSound()
+    public void BumpsCountAndSound()
     {
         Round();
         Assert.Contains("Player 1: play edge", Do("hit 1 wall"));
@@ -151,7 +151,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J9SandAndWaterChangeTheSteps()
+    public void SandAndWaterChangeTheSteps()
     {
         Round();
         var steps = Of<AudioController>(1).sourceSteps;
@@ -170,7 +170,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J10ClockWaitsForTwoThenRunsAndEndsTheRound()
+    public void ClockWaitsForTwoThenRunsAndEndsTheRound()
     {
         Do("click Start", "host", "wait 1");
         var host = Of<TimerScript>(1);
@@ -187,7 +187,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11OnePlayerGetsTheTickingBomb()
+    public void OnePlayerGetsTheTickingBomb()
     {
         var said = Round();
         Assert.Contains("Bombe(Clone): play tick", said);
@@ -197,7 +197,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J12SwitchHandsTheBombOverWithinFiveUnits()
+    public void SwitchHandsTheBombOverWithinFiveUnits()
     {
         Round();
         int from = Holder(), to = 3 - from;
@@ -211,7 +211,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J13BombFollowsWarnsAndExplodesOnce()
+    public void BombFollowsWarnsAndExplodesOnce()
     {
         Round();
         int from = Holder(), to = 3 - from;
@@ -226,7 +226,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J14HudShowsPlayerTimeAndBombIcon()
+    public void HudShowsPlayerTimeAndBombIcon()
     {
         Round();
         Assert.Equal("Player 2", TextOf("PlayerText"));
@@ -238,7 +238,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J15EndOfRoundShowsResultAndExitReturnsToStart()
+    public void EndOfRoundShowsResultAndExitReturnsToStart()
     {
         Round();
         Do("hit 2 wall", "hit 2 cow", "hit 2 well", "move 1 0 1", "wait 90");
@@ -255,7 +255,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J16WallsLowerTheRadioInsideMaxDistanceOnly()
+    public void WallsLowerTheRadioInsideMaxDistanceOnly()
     {
         Do("click Start", "wait 0.02");
         var radio = GameObject.Find("radio").GetComponent<AudioSource>();
@@ -268,7 +268,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J17GateOpensAndCloses()
+    public void GateOpensAndCloses()
     {
         Do("click Start", "click Gate");
         Assert.Equal(90, GameObject.Find("Gate").transform.rotation.eulerAngles.y);
